@@ -26,10 +26,14 @@ namespace TesterWPF
     public partial class MainWindow : Window
     {
         /// <summary>
-        /// Stays null until a test is opened from a file or picked from the list. BeginTestClick
-        /// only falls back to the list selection while this is null.
+        /// Stays null until a test is opened from a file or picked from the list, and going home
+        /// clears it. BeginTestClick only falls back to the list selection while this is null.
         /// </summary>
         Testing testing;
+        /// <summary>
+        /// One generator for the draw and all the shuffles, so they don't repeat one sequence.
+        /// </summary>
+        private readonly Random rand = new Random();
         private ObservableCollection<Testing> testings = new ObservableCollection<Testing>();
         /// <summary>
         /// Holds the shuffled questions with their right answers. CheckQuestions compares the
@@ -190,6 +194,7 @@ namespace TesterWPF
             BHome.Visibility = Visibility.Hidden;
             BOpen.Visibility = Visibility.Visible;
             BRefresh.Visibility = Visibility.Visible;
+            testing = null;
             testings.Clear();
             GetTestings();
             MainGrid.Children.Clear();
@@ -238,8 +243,8 @@ namespace TesterWPF
 
         private void BeginTestClick(object sender, RoutedEventArgs e)
         {
-             // On the home screen testing starts out null and takes the selection from the list.
-             // Once it is set, later starts reuse that test.
+             // On the home screen testing is null and takes the selection from the list; a test
+             // opened from a file is kept until the user goes home.
              if (testing == null)
                 testing = testingsControl.SelectedTesting;
             if (testing != null)
@@ -386,9 +391,6 @@ namespace TesterWPF
             if (questionsSource.Count >= quantity)
             {
                 ObservableCollection<Question> randomQuestions = new ObservableCollection<Question>();
-                // A new Random per call is seeded from the clock, so calls made close together can
-                // give the same sequence.
-                var rand = new Random();
                 int s;
                 Question q = new Question();
                 for (int i = 0; i < quantity; i++)
@@ -410,7 +412,6 @@ namespace TesterWPF
         /// </summary>
         private ObservableCollection<Answer> RandomizeAnswers(ObservableCollection<Answer> answersSource)
         {
-            var rand = new Random();
             ObservableCollection<Answer> randomAnswers = new ObservableCollection<Answer>();
             int s;
             for (int i = answersSource.Count; i > 0; i--)
