@@ -243,19 +243,23 @@ namespace TesterWPF
 
         private void BeginTestClick(object sender, RoutedEventArgs e)
         {
-             // On the home screen testing is null and takes the selection from the list; a test
+             // On the home screen testing always takes the selection from the list; a test
              // opened from a file is kept until the user goes home.
-             if (testing == null)
+             if (testingsControl != null)
                 testing = testingsControl.SelectedTesting;
             if (testing != null)
             {
+                // GenerateQuestions returns null when the test has fewer questions than
+                // QuestionQuantity. It shuffles the answers of the picked questions in place.
+                Questions = GenerateQuestions(testing.Questions, testing.Test.QuestionQuantity);
+                if (Questions == null)
+                {
+                    MessageBox.Show("У тестуванні менше питань, ніж треба для тестування.", "Попередження", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    return;
+                }
                 BOpen.Visibility = Visibility.Hidden;
                 BRefresh.Visibility = Visibility.Hidden;
                 BHome.Visibility = Visibility.Hidden;
-                // GenerateQuestions returns null when the test has fewer questions than
-                // QuestionQuantity. It also removes the picked questions from testing.Questions
-                // and shuffles their answers in place.
-                Questions = GenerateQuestions(testing.Questions, testing.Test.QuestionQuantity);
 
                 MainGrid.Children.Clear();
                 var imageButton = new System.Windows.Controls.Image();
@@ -300,13 +304,14 @@ namespace TesterWPF
         {
             MessageBoxResult results;
             // The timer raises this with OriginalSource set to "timer", and then the test ends
-            // without asking. A click asks for confirmation, with No as the default.
+            // without asking. A click asks for confirmation, with No as the default; if the timer
+            // has ended the test while the box was open, its button is gone and Yes does nothing.
             if (e.OriginalSource as string != "timer")
                 results = MessageBox.Show("Ви впевнені, що хочете завершити тестування?", "Підтвердження завершення тестування", MessageBoxButton.YesNo,
                     MessageBoxImage.Exclamation, MessageBoxResult.No);
             else
                 results = MessageBoxResult.Yes;
-            if (results == MessageBoxResult.Yes)
+            if (results == MessageBoxResult.Yes && MainGrid.Children.Contains(sender as UIElement))
             {
                 double a = 0;
                 foreach (var q in MainGrid.Children)
@@ -383,13 +388,14 @@ namespace TesterWPF
         }
 
         /// <summary>
-        /// Draws quantity distinct questions at random. Because it uses RemoveAt, the source list
-        /// loses the drawn questions.
+        /// Draws quantity distinct questions at random from a copy, so the source list keeps them
+        /// for the next run.
         /// </summary>
         private ObservableCollection<Question> GenerateQuestions(ObservableCollection<Question> questionsSource, int quantity)
         {
             if (questionsSource.Count >= quantity)
             {
+                questionsSource = new ObservableCollection<Question>(questionsSource);
                 ObservableCollection<Question> randomQuestions = new ObservableCollection<Question>();
                 int s;
                 Question q = new Question();
