@@ -27,7 +27,7 @@ namespace TesterWPF
     {
         /// <summary>
         /// Stays null until a test is opened from a file or picked from the list, and going home
-        /// clears it. BeginTestClick only falls back to the list selection while this is null.
+        /// clears it. Once the list has been shown, BeginTestClick always takes its selection.
         /// </summary>
         Testing testing;
         /// <summary>
