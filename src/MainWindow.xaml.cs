@@ -69,9 +69,9 @@ namespace TesterWPF
             {
                 // Extension is compared with case, so a file ending in .TDB is skipped.
                 List<FileInfo> testingFiles = folder.EnumerateFiles().Where(f => f.Extension == ".tdb").ToList();
-                foreach (var a in testingFiles)
+                foreach (var file in testingFiles)
                 {
-                    testings.Add(ReadFromBinaryFile<Testing>(a.FullName));
+                    testings.Add(ReadFromBinaryFile<Testing>(file.FullName));
                 }
             }
             else
@@ -302,33 +302,33 @@ namespace TesterWPF
 
         private void FinishTesting(object sender, RoutedEventArgs e)
         {
-            MessageBoxResult results;
+            MessageBoxResult confirmation;
             // The timer raises this with OriginalSource set to "timer", and then the test ends
             // without asking. A click asks for confirmation, with No as the default; if the timer
             // has ended the test while the box was open, its button is gone and Yes does nothing.
             if (e.OriginalSource as string != "timer")
-                results = MessageBox.Show("Ви впевнені, що хочете завершити тестування?", "Підтвердження завершення тестування", MessageBoxButton.YesNo,
+                confirmation = MessageBox.Show("Ви впевнені, що хочете завершити тестування?", "Підтвердження завершення тестування", MessageBoxButton.YesNo,
                     MessageBoxImage.Exclamation, MessageBoxResult.No);
             else
-                results = MessageBoxResult.Yes;
-            if (results == MessageBoxResult.Yes && MainGrid.Children.Contains(sender as UIElement))
+                confirmation = MessageBoxResult.Yes;
+            if (confirmation == MessageBoxResult.Yes && MainGrid.Children.Contains(sender as UIElement))
             {
-                double a = 0;
-                foreach (var q in MainGrid.Children)
+                double grade = 0;
+                foreach (var child in MainGrid.Children)
                 {
-                    if (q is Controls.UserControls.QuestionsTestingControl)
+                    if (child is Controls.UserControls.QuestionsTestingControl)
                     {
-                        var answersSource = q as Controls.UserControls.QuestionsTestingControl;
-                        a = CheckQuestions(answersSource.Questions);
+                        var questionsControl = child as Controls.UserControls.QuestionsTestingControl;
+                        grade = CheckQuestions(questionsControl.Questions);
                     }
                 }
                 MainGrid.Children.Clear();
-                var results2 = new Controls.UserControls.ResultsControl();
-                results2.Theme = testing.Test.Text;
-                results2.Min = testing.Test.Min;
-                results2.Max = testing.Test.Max;
-                results2.Result = a;
-                MainGrid.Children.Add(results2);
+                var resultsControl = new Controls.UserControls.ResultsControl();
+                resultsControl.Theme = testing.Test.Text;
+                resultsControl.Min = testing.Test.Min;
+                resultsControl.Max = testing.Test.Max;
+                resultsControl.Result = grade;
+                MainGrid.Children.Add(resultsControl);
             }
         }
 
@@ -338,11 +338,11 @@ namespace TesterWPF
         /// </summary>
         private double CheckQuestions(ObservableCollection<Question> answeredQuestions)
         {
-            var result1 = answeredQuestions.Select((t, i) => CheckAnswers(Questions[i].Answers, t.Answers, testing.Test.PartiallyCorrect, testing.Test.Penalty)).Sum();
-            double result2 = result1 / testing.Test.QuestionQuantity;
-            result2 *= (testing.Test.Max - testing.Test.Min);
-            result2 += testing.Test.Min;
-            return result2;
+            var score = answeredQuestions.Select((t, i) => CheckAnswers(Questions[i].Answers, t.Answers, testing.Test.PartiallyCorrect, testing.Test.Penalty)).Sum();
+            double grade = score / testing.Test.QuestionQuantity;
+            grade *= (testing.Test.Max - testing.Test.Min);
+            grade += testing.Test.Min;
+            return grade;
         }
 
         /// <summary>
@@ -353,14 +353,13 @@ namespace TesterWPF
         private double CheckAnswers(ObservableCollection<Answer> answers, ObservableCollection<Answer> answeredAnswers, bool partiallyCorrect, bool penalty)
         {
             int rightResult = 0;
-            int falseResult = 0;
+            int chosenResult = 0;
             int trueResult = 0;
             int penaltyResult = 0;
             for (int i = 0; i < answeredAnswers.Count; i++)
             {
-                // Despite its name, falseResult counts every answer the user chose.
                 if (answeredAnswers[i].IsRight == true)
-                    falseResult++;
+                    chosenResult++;
                 if (answeredAnswers[i].IsRight != answers[i].IsRight && answeredAnswers[i].IsRight == true)
                 {
                     if (penalty == true)
@@ -375,8 +374,8 @@ namespace TesterWPF
             }
             if (penalty == true)
                 trueResult -= penaltyResult;
-            if (falseResult > rightResult && penalty == false)
-                trueResult -= (falseResult - trueResult);
+            if (chosenResult > rightResult && penalty == false)
+                trueResult -= (chosenResult - trueResult);
             if (trueResult < 0)
                 trueResult = 0;
             // Integer division here gives 1 only when every right answer is credited, and 0
