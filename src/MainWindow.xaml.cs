@@ -295,8 +295,7 @@ namespace TesterWPF
             }
             else
             {
-                string text = string.Format("Виберіть тестуваня.");
-                MessageBox.Show(text, "Попередження", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                MessageBox.Show("Виберіть тестуваня.", "Попередження", MessageBoxButton.OK, MessageBoxImage.Exclamation);
             }
         }
 
@@ -383,7 +382,7 @@ namespace TesterWPF
             if (partiallyCorrect == false)
                 return (trueResult / rightResult);
             else
-                return ((double)trueResult / (double)rightResult);
+                return ((double)trueResult / rightResult);
         }
 
         /// <summary>
@@ -397,7 +396,7 @@ namespace TesterWPF
                 questionsSource = new ObservableCollection<Question>(questionsSource);
                 ObservableCollection<Question> randomQuestions = new ObservableCollection<Question>();
                 int s;
-                Question q = new Question();
+                Question q;
                 for (int i = 0; i < quantity; i++)
                 {
                     s = rand.Next(questionsSource.Count);
